@@ -42,7 +42,8 @@ int GetWindowText(int hwnd, char *text, int count)
     old = XSetErrorHandler(IgnoreError);
     if (XFetchName(display, (Window)hwnd, &name) && name != NULL)
     {
-        length = strlen(name) < (size_t)count ? (int)strlen(name) : count - 1;
+        length = (int)strlen(name);
+        if (length >= count) length = count - 1;
         memcpy(text, name, length);
         XFree(name);
     }
