@@ -107,7 +107,7 @@ namespace ValdaNex
         /// </summary>
         /// <param name="sender">Sender object</param>
         /// <param name="eArgs">Event arguments</param>
-        private void MyEvent(Object sender, EventArgs eArgs){
+        private void timer_Tick(Object sender, EventArgs eArgs){
             Application.Exit();
         }
 
@@ -182,7 +182,7 @@ namespace ValdaNex
 			{
                 timer.Interval = 40000;
                 timer.Start();
-                timer.Tick += new System.EventHandler(MyEvent);
+                timer.Tick += new System.EventHandler(timer_Tick);
             }
             catch (IOException e)
             {
