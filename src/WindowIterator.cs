@@ -14,7 +14,7 @@ namespace ValdaNex
         {
             StringBuilder buff = new StringBuilder(256);
 
-            if (Win32Lib.GetWindowText(handle, buff, 256) > 0)
+            if (Win32Lib.GetWindowText(handle, buff, buff.Capacity) > 0)
             {
                 string s = buff.ToString();
 
